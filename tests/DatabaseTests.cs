@@ -1,0 +1,155 @@
+using System;
+using System.Configuration;
+using System.Data;
+using System.Data.OleDb;
+using System.Data.OracleClient;
+using GALRIVAN.Interface;
+using MySql.Data.MySqlClient;
+using Xunit;
+
+// One "ConnectionString" app setting serves the whole process.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace GALRIVAN.Databases.Tests
+{
+	/// <summary>
+	/// The jobs that every IDatabase class shares, run through the class as a caller uses it. A
+	/// subclass names the class, its connection string and the mark its SQL binds parameters with.
+	/// </summary>
+	public abstract class DatabaseTests
+	{
+		protected readonly IDatabase db;
+		private readonly string mark;
+
+		protected DatabaseTests(IDatabase db, string connectionString, string mark)
+		{
+			SetConnectionString(connectionString);
+			this.db = db;
+			this.mark = mark;
+			db.ExecuteNonQuery(CommandType.Text, "DROP TABLE IF EXISTS people");
+			db.ExecuteNonQuery(CommandType.Text, "CREATE TABLE people (id INT, name VARCHAR(20))");
+		}
+
+		/// <summary>
+		/// Sets the app setting the way a caller's config file does, through the test host's own.
+		/// </summary>
+		private static void SetConnectionString(string value)
+		{
+			Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+			config.AppSettings.Settings.Remove("ConnectionString");
+			config.AppSettings.Settings.Add("ConnectionString", value);
+			config.Save();
+			ConfigurationManager.RefreshSection("appSettings");
+		}
+
+		private string Sql(string sql)
+		{
+			return sql.Replace("@", mark);
+		}
+
+		[Fact]
+		public void InsertsThenSelectsAndReadsWithParameters()
+		{
+			db.ExecuteNonQuery(CommandType.Text, Sql("INSERT INTO people VALUES (@id, @name)"), db.GetParameter("id", 1), db.GetParameter("name", DbType.String, "Ann"));
+			db.ExecuteNonQuery(CommandType.Text, Sql("INSERT INTO people VALUES (@id, @name)"), db.GetParameter("id", 2), db.GetParameter("name", DbType.String, "Bob"));
+
+			DataTable table = db.ExecuteDataSet("SELECT id, name FROM people ORDER BY id", CommandType.Text, 30, "people").Tables[0];
+			Assert.Equal(2, table.Rows.Count);
+			Assert.Equal("Ann", table.Rows[0]["name"]);
+			Assert.Equal("Bob", table.Rows[1]["name"]);
+
+			using(IDataReader reader = db.ExecuteReader(CommandType.Text, Sql("SELECT name FROM people WHERE id = @id"), db.GetParameter("id", 2)))
+			{
+				Assert.True(reader.Read());
+				Assert.Equal("Bob", reader.GetString(0));
+				Assert.False(reader.Read());
+			}
+		}
+	}
+
+	public class MySqlDatabaseTests : DatabaseTests
+	{
+		public MySqlDatabaseTests() : base(new MySqlDatabase(), "Server=localhost;Database=galrivan;User ID=galrivan;Password=galrivan", "@")
+		{
+		}
+
+		[Fact]
+		public void GetDataTypeMapsStringsToVarChar()
+		{
+			MySqlDatabase mySql = new MySqlDatabase();
+			Assert.Equal(MySqlDbType.VarChar, mySql.GetDataType(DbType.StringFixedLength));
+			Assert.Equal(MySqlDbType.Date, mySql.GetDataType(DbType.Date));
+			Assert.Equal(MySqlDbType.Decimal, mySql.GetDataType(DbType.Decimal));
+			Assert.Equal(MySqlDbType.VarChar, mySql.GetDataType(DbType.Int32));
+		}
+
+		[Fact]
+		public void StoredProcedureReturnsOutputParameter()
+		{
+			db.ExecuteNonQuery(CommandType.Text, "INSERT INTO people VALUES (1, 'Ann'), (2, 'Bob')");
+			db.ExecuteNonQuery(CommandType.Text, "DROP PROCEDURE IF EXISTS count_people");
+			db.ExecuteNonQuery(CommandType.Text, "CREATE PROCEDURE count_people(OUT total DECIMAL) SELECT COUNT(*) INTO total FROM people");
+
+			IDbDataParameter total = db.GetParameter("total", DbType.Decimal, ParameterDirection.Output);
+			db.ExecuteNonQuery(CommandType.StoredProcedure, "count_people", total);
+			Assert.Equal(2m, total.Value);
+		}
+	}
+
+	public class SqlServerDatabaseTests : DatabaseTests
+	{
+		public SqlServerDatabaseTests() : base(new SqlServerDatabase(), "Data Source=sqlserver.db", "@")
+		{
+		}
+
+		[Fact]
+		public void GetDataTypeMapsToSqlDbType()
+		{
+			SqlServerDatabase sqlServer = new SqlServerDatabase();
+			Assert.Equal(SqlDbType.DateTime, sqlServer.GetDataType(DbType.Date));
+			Assert.Equal(SqlDbType.Float, sqlServer.GetDataType(DbType.Double));
+			Assert.Equal(SqlDbType.UniqueIdentifier, sqlServer.GetDataType(DbType.Guid));
+			Assert.Equal(SqlDbType.NVarChar, sqlServer.GetDataType(DbType.Int32));
+		}
+
+		[Fact]
+		public void GetGUIDGivesANewGuid()
+		{
+			Assert.NotEqual(Guid.Empty, db.GetGUID());
+		}
+	}
+
+	public class OracleDatabaseTests : DatabaseTests
+	{
+		public OracleDatabaseTests() : base(new OracleDatabase(), "Data Source=oracle.db", ":")
+		{
+		}
+
+		[Fact]
+		public void GetDataTypeMapsToOracleType()
+		{
+			OracleDatabase oracle = new OracleDatabase();
+			Assert.Equal(OracleType.Number, oracle.GetDataType(DbType.Decimal));
+			Assert.Equal(OracleType.Cursor, oracle.GetDataType(DbType.Object));
+			Assert.Equal(OracleType.NChar, oracle.GetDataType(DbType.StringFixedLength));
+			Assert.Equal(OracleType.Cursor, oracle.GetDataType(DbType.Int32));
+		}
+	}
+
+	public class OleDbDatabaseTests : DatabaseTests
+	{
+		public OleDbDatabaseTests() : base(new OleDbDatabase(), "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=oledb.db", "@")
+		{
+		}
+
+		[Fact]
+		public void GetDataTypeMapsToOleDbType()
+		{
+			OleDbDatabase oleDb = new OleDbDatabase();
+			Assert.Equal(OleDbType.Date, oleDb.GetDataType(DbType.Date));
+			Assert.Equal(OleDbType.Double, oleDb.GetDataType(DbType.Double));
+			Assert.Equal(OleDbType.WChar, oleDb.GetDataType(DbType.StringFixedLength));
+			Assert.Equal(OleDbType.VarWChar, oleDb.GetDataType(DbType.Boolean));
+		}
+	}
+}
