@@ -144,9 +144,6 @@ namespace GALRIVAN.Databases
 			DataSet ds = new DataSet();
 			objAdapter.Fill(ds);
 
-			// This closes the caller's connection, not the one GetCommand opened. A transaction
-			// still pending on it cannot be continued afterwards.
-			if(objCmd.Connection.State != ConnectionState.Closed) objCmd.Connection.Close();
 
 			return ds;
 		}

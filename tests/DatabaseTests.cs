@@ -65,6 +65,25 @@ namespace GALRIVAN.Databases.Tests
 				Assert.False(reader.Read());
 			}
 		}
+
+		[Fact]
+		public void WorksInsideTheCallersTransaction()
+		{
+			using(IDbConnection con = db.GetConnection())
+			{
+				IDbTransaction ts = con.BeginTransaction();
+				db.ExecuteNonQuery(con, ts, CommandType.Text, Sql("INSERT INTO people VALUES (@id, 'Ann')"), db.GetParameter("id", 1));
+				Assert.Single(db.ExecuteDataSet(con, ts, "SELECT * FROM people", CommandType.Text, 30, "people").Tables[0].Rows);
+				using(IDataReader reader = db.ExecuteReader(con, ts, CommandType.Text, "SELECT * FROM people"))
+					Assert.True(reader.Read());
+				ts.Commit();
+
+				ts = con.BeginTransaction();
+				db.ExecuteNonQuery(con, ts, CommandType.Text, "INSERT INTO people VALUES (2, 'Bob')");
+				ts.Rollback();
+			}
+			Assert.Single(db.ExecuteDataSet("SELECT * FROM people", CommandType.Text, 30, "people").Tables[0].Rows);
+		}
 	}
 
 	public class MySqlDatabaseTests : DatabaseTests
