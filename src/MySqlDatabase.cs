@@ -35,10 +35,16 @@ namespace GALRIVAN.Databases
 					return MySqlDbType.VarChar;
 				case DbType.AnsiStringFixedLength:
 					return MySqlDbType.VarChar;
+				case DbType.Boolean:
+					return MySqlDbType.UByte;
 				case DbType.Date:
 					return MySqlDbType.Date;
+				case DbType.DateTime:
+					return MySqlDbType.DateTime;
 				case DbType.Decimal:
 					return MySqlDbType.Decimal;
+				case DbType.Int32:
+					return MySqlDbType.Int32;
 				case DbType.String:
 					return MySqlDbType.VarChar;
 				case DbType.StringFixedLength:
@@ -104,6 +110,7 @@ namespace GALRIVAN.Databases
 			IDbCommand objCmd = new MySqlCommand(sql);
 			objCmd.Connection = objCon;
 			objCmd.CommandType = commandType;
+			objCmd.CommandTimeout = timeOut;
 			foreach(IDbDataParameter p in pars)
 				objCmd.Parameters.Add(p);
 			return objCmd;
@@ -116,29 +123,39 @@ namespace GALRIVAN.Databases
 
 		#region ExecuteDataSet
 		/// <summary>
-		/// Fill copies each result set into its own table of the DataSet. The connection from
-		/// GetCommand stays open when this returns.
+		/// Fill copies each result set into its own table of the DataSet; the first is named
+		/// tableName. The connection from GetCommand is closed when this returns.
 		/// </summary>
 		public DataSet ExecuteDataSet(string sql, CommandType commandType, int timeOut, string tableName, params IDbDataParameter[] pars)
 		{
 			IDbCommand objCmd = GetCommand(sql, commandType, timeOut, pars);
 			IDbDataAdapter objAdapter = new MySqlDataAdapter();
 			objAdapter.SelectCommand = objCmd;
+			if(!string.IsNullOrEmpty(tableName)) objAdapter.TableMappings.Add("Table", tableName);
 			DataSet ds = new DataSet();
-			objAdapter.Fill(ds);
+			try
+			{
+				objAdapter.Fill(ds);
+			}
+			finally
+			{
+				if(objCmd.Connection.State != ConnectionState.Closed) objCmd.Connection.Close();
+			}
 			
 			return ds;
 		}
 		
 		public DataSet ExecuteDataSet(IDbConnection con, IDbTransaction ts, string sql, CommandType commandType, int timeOut, string tableName, params IDbDataParameter[] pars)
 		{
-			// The connection GetCommand opened is replaced by the caller's connection, so the
-			// query runs inside the caller's transaction.
+			// The connection GetCommand opened is closed and replaced by the caller's connection, so
+			// the query runs inside the caller's transaction.
 			IDbCommand objCmd = GetCommand(sql, commandType, timeOut, pars);
+			objCmd.Connection.Close();
 			objCmd.Connection = con;
 			objCmd.Transaction = ts;
 			IDbDataAdapter objAdapter = new MySqlDataAdapter();
 			objAdapter.SelectCommand = objCmd;
+			if(!string.IsNullOrEmpty(tableName)) objAdapter.TableMappings.Add("Table", tableName);
 			DataSet ds = new DataSet();
 			objAdapter.Fill(ds);
 			
@@ -165,7 +182,8 @@ namespace GALRIVAN.Databases
 		}
 
 		/// <summary>
-		/// Uses a connection opened just for this call. The method does not close it.
+		/// Uses a connection opened just for this call. The method closes it once the command has
+		/// finished or failed.
 		/// </summary>
 		public void ExecuteNonQuery(CommandType commandType, string commandText, params IDbDataParameter[] pars)
 		{
@@ -176,13 +194,21 @@ namespace GALRIVAN.Databases
 			foreach(IDbDataParameter p in pars)
 				objCmd.Parameters.Add(p);
 
-			objCmd.ExecuteNonQuery();
+			try
+			{
+				objCmd.ExecuteNonQuery();
+			}
+			finally
+			{
+				if(objCmd.Connection.State != ConnectionState.Closed) objCmd.Connection.Close();
+			}
 		}
 		#endregion
 
 		#region ExecuteReader
 		/// <summary>
-		/// The returned reader holds its connection open. The caller owns closing both.
+		/// The returned reader holds its connection open. The caller owns closing the reader, which
+		/// closes the connection too.
 		/// </summary>
 		public IDataReader ExecuteReader(CommandType commandType, string commandText, params IDbDataParameter[] pars)
 		{
@@ -193,7 +219,7 @@ namespace GALRIVAN.Databases
 			foreach(IDbDataParameter p in pars)
 				objCmd.Parameters.Add(p);
 
-			return objCmd.ExecuteReader();
+			return objCmd.ExecuteReader(CommandBehavior.CloseConnection);
 		}
 
 		/// <summary>

@@ -24,8 +24,8 @@ namespace GALRIVAN.Databases
 		}
 
 		/// <summary>
-		/// Maps a provider-neutral DbType to an OleDbType. Any type without a case, such as Int32
-		/// or Boolean, becomes VarWChar.
+		/// Maps a provider-neutral DbType to an OleDbType. Any type without a case, such as Int64,
+		/// becomes VarWChar.
 		/// </summary>
 		public OleDbType GetDataType(DbType dataType)
 		{
@@ -35,6 +35,9 @@ namespace GALRIVAN.Databases
 					return OleDbType.VarChar;
 				case DbType.AnsiStringFixedLength:
 					return OleDbType.Char;
+				case DbType.Boolean:
+					return OleDbType.Boolean;
+				case DbType.DateTime:
 				case DbType.Date:
 					return OleDbType.Date;
 				case DbType.Decimal:
@@ -43,6 +46,8 @@ namespace GALRIVAN.Databases
 					return OleDbType.Double;
 				case DbType.Guid:
 					return OleDbType.Guid;
+				case DbType.Int32:
+					return OleDbType.Integer;
 				case DbType.String:
 					return OleDbType.VarWChar;
 				case DbType.StringFixedLength:
@@ -106,6 +111,7 @@ namespace GALRIVAN.Databases
 			IDbCommand objCmd = new OleDbCommand(sql);
 			objCmd.Connection = objCon;
 			objCmd.CommandType = commandType;
+			objCmd.CommandTimeout = timeOut;
 			foreach(IDbDataParameter p in pars)
 				objCmd.Parameters.Add(p);
 			return objCmd;
@@ -121,26 +127,36 @@ namespace GALRIVAN.Databases
 			IDbCommand objCmd = GetCommand(sql, commandType, timeOut, pars);
 			IDbDataAdapter objAdapter = new OleDbDataAdapter();
 			objAdapter.SelectCommand = objCmd;
+			if(!string.IsNullOrEmpty(tableName)) objAdapter.TableMappings.Add("Table", tableName);
 			DataSet ds = new DataSet();
 
-			// Fill puts each result set into the DataSet as its own table.
-			objAdapter.Fill(ds);
-			// Closes the connection GetCommand opened for this call, once the data has been copied
-			// into the DataSet.
-			if(objCmd.Connection.State != ConnectionState.Closed) objCmd.Connection.Close();
+			// Fill puts each result set into the DataSet as its own table; the first is named
+			// tableName.
+			try
+			{
+				objAdapter.Fill(ds);
+			}
+			finally
+			{
+				// Closes the connection GetCommand opened for this call, once the data has been copied
+				// into the DataSet or Fill has failed.
+				if(objCmd.Connection.State != ConnectionState.Closed) objCmd.Connection.Close();
+			}
 
 			return ds;
 		}
 
 		public DataSet ExecuteDataSet(IDbConnection con, IDbTransaction ts, string sql, CommandType commandType, int timeOut, string tableName, params IDbDataParameter[] pars)
 		{
-			// GetCommand opens a connection here too. The next line replaces it with the caller's
-			// connection so the command can join the caller's transaction.
+			// GetCommand opens a connection here too. The next lines close it and replace it with the
+			// caller's connection so the command can join the caller's transaction.
 			IDbCommand objCmd = GetCommand(sql, commandType, timeOut, pars);
+			objCmd.Connection.Close();
 			objCmd.Connection = con;
 			objCmd.Transaction = ts;
 			IDbDataAdapter objAdapter = new OleDbDataAdapter();
 			objAdapter.SelectCommand = objCmd;
+			if(!string.IsNullOrEmpty(tableName)) objAdapter.TableMappings.Add("Table", tableName);
 			DataSet ds = new DataSet();
 			objAdapter.Fill(ds);
 
@@ -169,17 +185,25 @@ namespace GALRIVAN.Databases
 		{
 			IDbCommand objCmd = new OleDbCommand(commandText);
 			objCmd.CommandType = commandType;
-			// The connection opened here is not closed by this method.
 			objCmd.Connection = GetConnection();
 
 			foreach(IDbDataParameter p in pars)
 				objCmd.Parameters.Add(p);
 
-			objCmd.ExecuteNonQuery();
+			try
+			{
+				objCmd.ExecuteNonQuery();
+			}
+			finally
+			{
+				// Closes the connection opened for this call once the command has finished or failed.
+				if(objCmd.Connection.State != ConnectionState.Closed) objCmd.Connection.Close();
+			}
 		}
 
 		/// <summary>
-		/// The reader keeps its connection open while rows are read. The caller owns closing it.
+		/// The reader keeps its connection open while rows are read. Closing the reader, which the
+		/// caller owns, closes the connection too.
 		/// </summary>
 		public IDataReader ExecuteReader(CommandType commandType, string commandText, params IDbDataParameter[] pars)
 		{
@@ -190,7 +214,7 @@ namespace GALRIVAN.Databases
 			foreach(IDbDataParameter p in pars)
 				objCmd.Parameters.Add(p);
 
-			return objCmd.ExecuteReader();
+			return objCmd.ExecuteReader(CommandBehavior.CloseConnection);
 		}
 
 		public IDataReader ExecuteReader(IDbConnection con, IDbTransaction ts, CommandType commandType, string commandText, params IDbDataParameter[] pars)

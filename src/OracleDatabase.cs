@@ -23,8 +23,8 @@ namespace GALRIVAN.Databases
 		}
 
 		/// <summary>
-		/// Object maps to Cursor for ref cursor parameters. Any type without a case, such as Int32,
-		/// maps to Cursor as well.
+		/// Object maps to Cursor for ref cursor parameters. Any type without a case, such as Int32
+		/// or Boolean, maps to Number.
 		/// </summary>
 		public OracleType GetDataType(DbType dataType)
 		{
@@ -34,6 +34,7 @@ namespace GALRIVAN.Databases
 					return OracleType.VarChar;
 				case DbType.AnsiStringFixedLength:
 					return OracleType.Char;
+				case DbType.DateTime:
 				case DbType.Date:
 					return OracleType.DateTime;
 				case DbType.Decimal:
@@ -45,7 +46,7 @@ namespace GALRIVAN.Databases
 				case DbType.Object:
 					return OracleType.Cursor;
 				default:
-					return OracleType.Cursor;
+					return OracleType.Number;
 			}
 		}
 
@@ -104,6 +105,7 @@ namespace GALRIVAN.Databases
 			IDbCommand objCmd = new OracleCommand(sql);
 			objCmd.Connection = objCon;
 			objCmd.CommandType = commandType;
+			objCmd.CommandTimeout = timeOut;
 			foreach(IDbDataParameter p in pars)
 				objCmd.Parameters.Add(p);
 			return objCmd;
@@ -129,18 +131,27 @@ namespace GALRIVAN.Databases
 			}
 			IDbDataAdapter objAdapter = new OracleDataAdapter();
 			objAdapter.SelectCommand = objCmd;
+			if(!string.IsNullOrEmpty(tableName)) objAdapter.TableMappings.Add("Table", tableName);
 			DataSet ds = new DataSet();
-			// Each result set becomes its own table in the DataSet. The connection from GetCommand
-			// stays open when this returns.
-			objAdapter.Fill(ds);
+			// Each result set becomes its own table in the DataSet; the first is named tableName. The
+			// connection from GetCommand is closed when this returns.
+			try
+			{
+				objAdapter.Fill(ds);
+			}
+			finally
+			{
+				if(objCmd.Connection.State != ConnectionState.Closed) objCmd.Connection.Close();
+			}
 			return ds;
 		}
 		
 		public DataSet ExecuteDataSet(IDbConnection con, IDbTransaction ts, string sql, CommandType commandType, int timeOut, string tableName, params IDbDataParameter[] pars)
 		{
-			// The connection GetCommand opened is swapped for the caller's connection and
+			// The connection GetCommand opened is closed and swapped for the caller's connection and
 			// transaction before the cursor parameter is added.
 			IDbCommand objCmd = GetCommand(sql, commandType, timeOut, pars);
+			objCmd.Connection.Close();
 			objCmd.Connection = con;
 			objCmd.Transaction = ts;
 			if(commandType == CommandType.StoredProcedure)
@@ -151,6 +162,7 @@ namespace GALRIVAN.Databases
 			}
 			IDbDataAdapter objAdapter = new OracleDataAdapter();
 			objAdapter.SelectCommand = objCmd;
+			if(!string.IsNullOrEmpty(tableName)) objAdapter.TableMappings.Add("Table", tableName);
 			DataSet ds = new DataSet();
 			objAdapter.Fill(ds);
 			
@@ -177,7 +189,8 @@ namespace GALRIVAN.Databases
 		}
 
 		/// <summary>
-		/// Uses a connection opened just for this call. The method does not close it.
+		/// Uses a connection opened just for this call. The method closes it once the command has
+		/// finished or failed.
 		/// </summary>
 		public void ExecuteNonQuery(CommandType commandType, string commandText, params IDbDataParameter[] pars)
 		{
@@ -188,13 +201,21 @@ namespace GALRIVAN.Databases
 			foreach(IDbDataParameter p in pars)
 				objCmd.Parameters.Add(p);
 
-			objCmd.ExecuteNonQuery();
+			try
+			{
+				objCmd.ExecuteNonQuery();
+			}
+			finally
+			{
+				if(objCmd.Connection.State != ConnectionState.Closed) objCmd.Connection.Close();
+			}
 		}
 		#endregion
 
 		#region ExecuteReader
 		/// <summary>
-		/// The returned reader keeps its connection open. The caller owns closing it.
+		/// The returned reader keeps its connection open until the caller closes the reader, which
+		/// closes the connection too.
 		/// </summary>
 		public IDataReader ExecuteReader(CommandType commandType, string commandText, params IDbDataParameter[] pars)
 		{
@@ -205,7 +226,7 @@ namespace GALRIVAN.Databases
 			foreach(IDbDataParameter p in pars)
 				objCmd.Parameters.Add(p);
 
-			return objCmd.ExecuteReader();
+			return objCmd.ExecuteReader(CommandBehavior.CloseConnection);
 		}
 
 		/// <summary>

@@ -22,7 +22,7 @@ namespace GALRIVAN.Databases
 		}
 
 		/// <summary>
-		/// Date maps to DateTime and Double to Float. Types without a case, such as Int32, fall
+		/// Date maps to DateTime and Double to Float. Types without a case, such as Int64, fall
 		/// back to NVarChar.
 		/// </summary>
 		public SqlDbType GetDataType(DbType dataType)
@@ -35,6 +35,9 @@ namespace GALRIVAN.Databases
 					return SqlDbType.Char;
 				case DbType.Binary:
 					return SqlDbType.VarBinary;
+				case DbType.Boolean:
+					return SqlDbType.Bit;
+				case DbType.DateTime:
 				case DbType.Date:
 					return SqlDbType.DateTime;
 				case DbType.Decimal:
@@ -43,6 +46,8 @@ namespace GALRIVAN.Databases
 					return SqlDbType.Float;
 				case DbType.Guid:
 					return SqlDbType.UniqueIdentifier;
+				case DbType.Int32:
+					return SqlDbType.Int;
 				case DbType.String:
 					return SqlDbType.NVarChar;
 				case DbType.StringFixedLength:
@@ -106,6 +111,7 @@ namespace GALRIVAN.Databases
 			IDbCommand objCmd = new SqlCommand(sql);
 			objCmd.Connection = objCon;
 			objCmd.CommandType = commandType;
+			objCmd.CommandTimeout = timeOut;
 			foreach(IDbDataParameter p in pars)
 				objCmd.Parameters.Add(p);
 			return objCmd;
@@ -122,25 +128,35 @@ namespace GALRIVAN.Databases
 			IDbCommand objCmd = GetCommand(sql, commandType, timeOut, pars);
 			IDbDataAdapter objAdapter = new SqlDataAdapter();
 			objAdapter.SelectCommand = objCmd;
+			if(!string.IsNullOrEmpty(tableName)) objAdapter.TableMappings.Add("Table", tableName);
 			DataSet ds = new DataSet();
 
-			// Fill copies each result set into its own table of the DataSet.
-			objAdapter.Fill(ds);
-			// Closes the connection GetCommand opened, once the rows are in memory.
-			if(objCmd.Connection.State != ConnectionState.Closed) objCmd.Connection.Close();
+			// Fill copies each result set into its own table of the DataSet; the first is named
+			// tableName.
+			try
+			{
+				objAdapter.Fill(ds);
+			}
+			finally
+			{
+				// Closes the connection GetCommand opened, once the rows are in memory or Fill failed.
+				if(objCmd.Connection.State != ConnectionState.Closed) objCmd.Connection.Close();
+			}
 
 			return ds;
 		}
 		
 		public DataSet ExecuteDataSet(IDbConnection con, IDbTransaction ts, string sql, CommandType commandType, int timeOut, string tableName, params IDbDataParameter[] pars)
 		{
-			// The connection GetCommand opened is replaced by the caller's connection, so the
-			// query runs inside the caller's transaction.
+			// The connection GetCommand opened is closed and replaced by the caller's connection, so
+			// the query runs inside the caller's transaction.
 			IDbCommand objCmd = GetCommand(sql, commandType, timeOut, pars);
+			objCmd.Connection.Close();
 			objCmd.Connection = con;
 			objCmd.Transaction = ts;
 			IDbDataAdapter objAdapter = new SqlDataAdapter();
 			objAdapter.SelectCommand = objCmd;
+			if(!string.IsNullOrEmpty(tableName)) objAdapter.TableMappings.Add("Table", tableName);
 			DataSet ds = new DataSet();
 			objAdapter.Fill(ds);
 			
@@ -175,16 +191,22 @@ namespace GALRIVAN.Databases
 			foreach(IDbDataParameter p in pars)
 				objCmd.Parameters.Add(p);
 
-			objCmd.ExecuteNonQuery();
-			// Closes the connection opened for this call once the command has finished. If
-			// ExecuteNonQuery throws, this line is not reached.
-			if(objCmd.Connection.State != ConnectionState.Closed) objCmd.Connection.Close();
+			try
+			{
+				objCmd.ExecuteNonQuery();
+			}
+			finally
+			{
+				// Closes the connection opened for this call once the command has finished or failed.
+				if(objCmd.Connection.State != ConnectionState.Closed) objCmd.Connection.Close();
+			}
 		}
 		#endregion
 
 		#region ExecuteReader
 		/// <summary>
-		/// The returned reader keeps its connection open. The caller owns closing it.
+		/// The returned reader keeps its connection open until the caller closes the reader, which
+		/// closes the connection too.
 		/// </summary>
 		public IDataReader ExecuteReader(CommandType commandType, string commandText, params IDbDataParameter[] pars)
 		{
@@ -195,7 +217,7 @@ namespace GALRIVAN.Databases
 			foreach(IDbDataParameter p in pars)
 				objCmd.Parameters.Add(p);
 
-			return objCmd.ExecuteReader();
+			return objCmd.ExecuteReader(CommandBehavior.CloseConnection);
 		}
 
 		/// <summary>

@@ -11,7 +11,7 @@ using Microsoft.Data.Sqlite;
 
 namespace System.Data.OleDb
 {
-	public enum OleDbType { VarChar, Char, Date, Decimal, Double, Guid, VarWChar, WChar }
+	public enum OleDbType { VarChar, Char, Boolean, Date, Decimal, Double, Guid, Integer, VarWChar, WChar }
 
 	public class OleDbConnection : SqliteConnection
 	{

@@ -33,7 +33,7 @@ namespace GALRIVAN.Databases.Tests
 		/// <summary>
 		/// Sets the app setting the way a caller's config file does, through the test host's own.
 		/// </summary>
-		private static void SetConnectionString(string value)
+		protected static void SetConnectionString(string value)
 		{
 			Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
 			config.AppSettings.Settings.Remove("ConnectionString");
@@ -53,7 +53,7 @@ namespace GALRIVAN.Databases.Tests
 			db.ExecuteNonQuery(CommandType.Text, Sql("INSERT INTO people VALUES (@id, @name)"), db.GetParameter("id", 1), db.GetParameter("name", DbType.String, "Ann"));
 			db.ExecuteNonQuery(CommandType.Text, Sql("INSERT INTO people VALUES (@id, @name)"), db.GetParameter("id", 2), db.GetParameter("name", DbType.String, "Bob"));
 
-			DataTable table = db.ExecuteDataSet("SELECT id, name FROM people ORDER BY id", CommandType.Text, 30, "people").Tables[0];
+			DataTable table = db.ExecuteDataSet("SELECT id, name FROM people ORDER BY id", CommandType.Text, 30, "people").Tables["people"];
 			Assert.Equal(2, table.Rows.Count);
 			Assert.Equal("Ann", table.Rows[0]["name"]);
 			Assert.Equal("Bob", table.Rows[1]["name"]);
@@ -73,7 +73,7 @@ namespace GALRIVAN.Databases.Tests
 			{
 				IDbTransaction ts = con.BeginTransaction();
 				db.ExecuteNonQuery(con, ts, CommandType.Text, Sql("INSERT INTO people VALUES (@id, 'Ann')"), db.GetParameter("id", 1));
-				Assert.Single(db.ExecuteDataSet(con, ts, "SELECT * FROM people", CommandType.Text, 30, "people").Tables[0].Rows);
+				Assert.Single(db.ExecuteDataSet(con, ts, "SELECT * FROM people", CommandType.Text, 30, "people").Tables["people"].Rows);
 				using(IDataReader reader = db.ExecuteReader(con, ts, CommandType.Text, "SELECT * FROM people"))
 					Assert.True(reader.Read());
 				ts.Commit();
@@ -84,12 +84,56 @@ namespace GALRIVAN.Databases.Tests
 			}
 			Assert.Single(db.ExecuteDataSet("SELECT * FROM people", CommandType.Text, 30, "people").Tables[0].Rows);
 		}
+
+		[Fact]
+		public void GetCommandRunsWithTheCallersTimeout()
+		{
+			IDbCommand objCmd = db.GetCommand("SELECT * FROM people", CommandType.Text, 7);
+			objCmd.Connection.Close();
+			Assert.Equal(7, objCmd.CommandTimeout);
+		}
 	}
 
 	public class MySqlDatabaseTests : DatabaseTests
 	{
-		public MySqlDatabaseTests() : base(new MySqlDatabase(), "Server=localhost;Database=galrivan;User ID=galrivan;Password=galrivan", "@")
+		private const string ConnectionString = "Server=localhost;Database=galrivan;User ID=galrivan;Password=galrivan";
+
+		public MySqlDatabaseTests() : base(new MySqlDatabase(), ConnectionString, "@")
 		{
+		}
+
+		/// <summary>
+		/// With two connections in the pool and one held here, a call that leaves its own
+		/// connection open makes the next call time out waiting for one.
+		/// </summary>
+		[Fact]
+		public void CallsReleaseTheConnectionsTheyOpen()
+		{
+			SetConnectionString(ConnectionString + ";Max Pool Size=2;Connection Timeout=2");
+			using(IDbConnection con = db.GetConnection())
+			{
+				IDbTransaction ts = con.BeginTransaction();
+				for(int i = 0; i < 2; i++)
+				{
+					db.ExecuteNonQuery(CommandType.Text, "INSERT INTO people VALUES (1, 'Ann')");
+					db.ExecuteDataSet("SELECT * FROM people", CommandType.Text, 30, "people");
+					db.ExecuteDataSet(con, ts, "SELECT * FROM people", CommandType.Text, 30, "people");
+					db.ExecuteReader(CommandType.Text, "SELECT * FROM people").Close();
+				}
+				ts.Rollback();
+			}
+		}
+
+		[Fact]
+		public void TypedParametersKeepTheirTypes()
+		{
+			DateTime born = new DateTime(1990, 5, 17, 8, 30, 0);
+			db.ExecuteNonQuery(CommandType.Text, "ALTER TABLE people ADD born DATETIME, ADD active BOOL");
+			db.ExecuteNonQuery(CommandType.Text, "INSERT INTO people VALUES (@id, 'Ann', @born, @active)", db.GetParameter("id", DbType.Int32, 1), db.GetParameter("born", DbType.DateTime, born), db.GetParameter("active", DbType.Boolean, true));
+
+			DataRow row = db.ExecuteDataSet("SELECT born, active FROM people", CommandType.Text, 30, "people").Tables["people"].Rows[0];
+			Assert.Equal(born, row["born"]);
+			Assert.Equal(true, row["active"]);
 		}
 
 		[Fact]
@@ -99,7 +143,7 @@ namespace GALRIVAN.Databases.Tests
 			Assert.Equal(MySqlDbType.VarChar, mySql.GetDataType(DbType.StringFixedLength));
 			Assert.Equal(MySqlDbType.Date, mySql.GetDataType(DbType.Date));
 			Assert.Equal(MySqlDbType.Decimal, mySql.GetDataType(DbType.Decimal));
-			Assert.Equal(MySqlDbType.VarChar, mySql.GetDataType(DbType.Int32));
+			Assert.Equal(MySqlDbType.Int32, mySql.GetDataType(DbType.Int32));
 		}
 
 		[Fact]
@@ -128,7 +172,9 @@ namespace GALRIVAN.Databases.Tests
 			Assert.Equal(SqlDbType.DateTime, sqlServer.GetDataType(DbType.Date));
 			Assert.Equal(SqlDbType.Float, sqlServer.GetDataType(DbType.Double));
 			Assert.Equal(SqlDbType.UniqueIdentifier, sqlServer.GetDataType(DbType.Guid));
-			Assert.Equal(SqlDbType.NVarChar, sqlServer.GetDataType(DbType.Int32));
+			Assert.Equal(SqlDbType.Int, sqlServer.GetDataType(DbType.Int32));
+			Assert.Equal(SqlDbType.Bit, sqlServer.GetDataType(DbType.Boolean));
+			Assert.Equal(SqlDbType.DateTime, sqlServer.GetDataType(DbType.DateTime));
 		}
 
 		[Fact]
@@ -151,7 +197,8 @@ namespace GALRIVAN.Databases.Tests
 			Assert.Equal(OracleType.Number, oracle.GetDataType(DbType.Decimal));
 			Assert.Equal(OracleType.Cursor, oracle.GetDataType(DbType.Object));
 			Assert.Equal(OracleType.NChar, oracle.GetDataType(DbType.StringFixedLength));
-			Assert.Equal(OracleType.Cursor, oracle.GetDataType(DbType.Int32));
+			Assert.Equal(OracleType.Number, oracle.GetDataType(DbType.Int32));
+			Assert.Equal(OracleType.DateTime, oracle.GetDataType(DbType.DateTime));
 		}
 	}
 
@@ -168,7 +215,8 @@ namespace GALRIVAN.Databases.Tests
 			Assert.Equal(OleDbType.Date, oleDb.GetDataType(DbType.Date));
 			Assert.Equal(OleDbType.Double, oleDb.GetDataType(DbType.Double));
 			Assert.Equal(OleDbType.WChar, oleDb.GetDataType(DbType.StringFixedLength));
-			Assert.Equal(OleDbType.VarWChar, oleDb.GetDataType(DbType.Boolean));
+			Assert.Equal(OleDbType.Boolean, oleDb.GetDataType(DbType.Boolean));
+			Assert.Equal(OleDbType.Integer, oleDb.GetDataType(DbType.Int32));
 		}
 	}
 }
