@@ -67,8 +67,7 @@ namespace GALRIVAN.Databases
 
 		public IDbDataParameter GetParameter(string name, DbType dataType)
 		{
-			IDbDataParameter objPara = GetParameter(name, dataType, ParameterDirection.Input);
-			return objPara;
+			return GetParameter(name, dataType, ParameterDirection.Input);
 		}
 
 		public IDbDataParameter GetParameter(string name, DbType dataType, object value)
